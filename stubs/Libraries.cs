@@ -1,5 +1,5 @@
 // Stand-ins for the hotel program's own libraries that FTPClient uses (SdlUtils, SBase, DatabaseHandlers, Everlytic)
-// and for SharpSSH: only what FTPClient calls. Surveys are kept in memory, not in the database.
+// and for SharpSSH. Surveys are kept in memory, not in the database.
 using System;
 using System.Collections.Generic;
 using SBase;

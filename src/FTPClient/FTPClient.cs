@@ -107,7 +107,7 @@ namespace FTPClient
                 Thread.CurrentThread.Abort();
             }
             catch (ThreadAbortException)
-            { }
+            { Thread.ResetAbort(); }
             catch (Exception ex)
             {
                 Utils.WriteLog(ex, Utils.LogType.ErrorsAndExceptions);
